@@ -258,6 +258,8 @@ public class PlayerScript1 : MonoBehaviour
 	{
 		audio.PlayOneShot (dashsfx, 1f);
 		
+		StartCoroutine ("DashShaking");
+		
 		canDash = false;
 		
 		var trail = gameObject.GetComponentInChildren<TrailRenderer>();

@@ -214,6 +214,8 @@ public class playerScript2 : MonoBehaviour
 	{
 		audio.PlayOneShot (dashsfx, 1f);
 		
+		StartCoroutine ("DashShaking");
+		
 		canDash = false;
 		
 		var trail = gameObject.GetComponentInChildren<TrailRenderer>();
