@@ -214,6 +214,11 @@ public class PlayerScript1 : MonoBehaviour
 		
 		canDash = true;
 		
+		// A death cuts a running dash short, with its velocity, attack collider and trail.
+		StopCoroutine ("Dash");
+		attackCol.SetActive (false);
+		gameObject.GetComponentInChildren<TrailRenderer>().enabled = false;
+		
 		StartCoroutine ("DeadShaking");
 		
 		audio.PlayOneShot (matisfx, 1f);

@@ -174,6 +174,11 @@ public class playerScript2 : MonoBehaviour
 		
 		canDash = true;
 		
+		// A death cuts a running dash short, with its velocity, attack collider and trail.
+		StopCoroutine ("Dash");
+		attackCol.SetActive (false);
+		gameObject.GetComponentInChildren<TrailRenderer>().enabled = false;
+		
 		StartCoroutine ("DeadShaking");
 		
 		audio.PlayOneShot (matisfx, 1f);

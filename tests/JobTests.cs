@@ -277,8 +277,12 @@ public class JobTests
 		Touch ("AttackCol", victim);
 		Assert.Equal (Color.white, sprite.material.color);
 		Steps (130);
+		Dash (victim);
 		Touch ("AttackCol", victim);
 		Assert.Equal (Color.black, sprite.material.color);
+		Engine.Step ();
+		Assert.False (victim.attackCol.activeSelf || victim.GetComponentInChildren<TrailRenderer> ().enabled);
+		Assert.Equal (Vector2.zero, victim.GetComponent<Rigidbody2D> ().velocity);
 	}
 	
 	[Theory]

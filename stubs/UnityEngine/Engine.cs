@@ -95,7 +95,9 @@ namespace UnityEngine
 		}
 		
 		// Runs the named coroutine at once up to its first yield.
-		public void StartCoroutine (string methodName) => Engine.Resume (new Routine { owner = this, body = (IEnumerator) Send (methodName) });
+		public void StartCoroutine (string methodName) => Engine.Resume (new Routine { owner = this, method = methodName, body = (IEnumerator) Send (methodName) });
+		
+		public void StopCoroutine (string methodName) => Engine.routines.RemoveAll (r => r.owner == this && r.method == methodName);
 		
 		public void InvokeRepeating (string methodName, float time, float repeatRate)
 		{
@@ -163,7 +165,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject> ();
 		internal static readonly List<Routine> invokes = new List<Routine> ();
-		static readonly List<Routine> routines = new List<Routine> ();
+		internal static readonly List<Routine> routines = new List<Routine> ();
 		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)> ();
 		internal static string levelToLoad;
 		internal static int steps;
