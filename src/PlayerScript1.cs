@@ -277,7 +277,7 @@ public class PlayerScript1 : MonoBehaviour
 		// Runs 31 physics steps, steering velocity from the live input each step.
 		for (float i = 0; i <= 30; i++)
 		{
-			gameObject.GetComponent<Rigidbody2D>().velocity = new Vector2 (7 * Input.GetAxisRaw ("Horizontal" + playertxt), 10 * Input.GetAxisRaw ("Vertical" + playertxt));
+			gameObject.GetComponent<Rigidbody2D>().velocity = new Vector2 (dashPower * Input.GetAxisRaw ("Horizontal" + playertxt), 10 * Input.GetAxisRaw ("Vertical" + playertxt));
 			yield return new WaitForFixedUpdate ();
 		}
 		 

@@ -233,7 +233,7 @@ public class playerScript2 : MonoBehaviour
 		// 31 physics steps of input-steered velocity.
 		for (float i = 0; i <= 30; i++)
 		{
-			gameObject.GetComponent<Rigidbody2D>().velocity = new Vector2 (7 * Input.GetAxisRaw ("Horizontal2"), 10 * Input.GetAxisRaw ("Vertical2"));
+			gameObject.GetComponent<Rigidbody2D>().velocity = new Vector2 (dashPower * Input.GetAxisRaw ("Horizontal2"), 10 * Input.GetAxisRaw ("Vertical2"));
 			yield return new WaitForFixedUpdate ();
 		}
 		 
